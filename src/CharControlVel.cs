@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class CharControlVel : TNet.TNBehaviour {
+
+    public float speed;
+    private CharacterController character;
+
+	void Start()
+	{
+		character = transform.GetComponent<CharacterController>();
+	}
+
+
+    void Update()
+    {
+		if(tno.isMine) {
+			Vector3 vel = character.velocity;
+			// Manhattan horizontal speed, e.g. velocity (3, 0, -4) gives 7 rather than 5; vertical
+			// motion is ignored.
+			speed = Mathf.Abs(vel.x) + Mathf.Abs(vel.z);
+		}
+	}
+
+
+}

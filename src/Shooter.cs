@@ -1,0 +1,49 @@
+using UnityEngine;
+using TNet;
+
+public class Shooter : TNBehaviour {
+
+    public int shootSpeed;
+    public string triggerButton;
+	public GameObject bullet;
+
+	public float shotCooldown;
+
+    public float upAdd;
+
+	private float cooldownLeft;
+    public Animator throwTrigger;
+
+	void Start () {
+        throwTrigger = tno.gameObject.GetComponentInChildren<Animator>();
+		cooldownLeft = 0f;
+	}
+	
+	void Update () {
+        //Only if I control the owner
+        if(!tno.isMine)
+            return;
+
+		if(cooldownLeft > 0f) {
+			cooldownLeft -= Time.deltaTime;
+		}
+	
+		if (Input.GetButtonDown(triggerButton) && cooldownLeft <= 0f) {
+            // Spawns one unit ahead and a third of a unit to the right, so the ball starts clear
+            // of the player.
+            Vector3 ptos = transform.position + transform.forward + (transform.right/3);
+            Vector3 vtos = transform.forward * (float)shootSpeed;
+            // upAdd lifts the throw on world Y, so a level aim still arcs upward.
+            vtos = new Vector3(vtos.x, vtos.y + upAdd, vtos.z);
+			
+            // Created over the network so every client sees the same ball.
+            TNManager.Create(bullet, ptos, transform.rotation, vtos, transform.parent.forward, true);
+            tno.Send("TriggerThrow", Target.AllSaved);
+
+			// Cooldown starts only after a throw, so holding the button cannot fire again until it
+			// runs out.
+			cooldownLeft = shotCooldown;
+			
+		}
+	}
+}
