@@ -9,7 +9,7 @@ using TNet; //Network namespace
 public class PlayerLogic : TNBehaviour {
 
 	//Attributes
-	private Dictionary<int, bool> hitList;
+	private Dictionary<int, bool> hitList = new Dictionary<int, bool>();
 	public ParticleSystem ghostParticle;
 
 	public float blindTime;
