@@ -109,7 +109,7 @@ public class TNManager : MonoBehaviour {
 			else if (f[2] == "C") {
 				float[] v = f.Skip(5).Select(float.Parse).ToArray();
 				Spawn(objects[int.Parse(f[4])], int.Parse(f[1]), int.Parse(f[3]), new Vector3(v[0], v[1], v[2]),
-					new Quaternion { q = new System.Numerics.Quaternion(v[3], v[4], v[5], v[6]) }, new Vector3(v[7], v[8], v[9]));
+					new Quaternion(new System.Numerics.Quaternion(v[3], v[4], v[5], v[6])), new Vector3(v[7], v[8], v[9]));
 			}
 			else if (FindObjectsOfType<TNObject>().FirstOrDefault(o => o.uid == int.Parse(f[1])) is TNObject tno) {
 				if (f[2] == "D")

@@ -180,7 +180,7 @@ public struct Vector3 {
 public struct Quaternion {
 	internal N.Quaternion q;
 
-	Quaternion(N.Quaternion q) => this.q = q;
+	internal Quaternion(N.Quaternion q) => this.q = q;
 
 	public static Quaternion identity => new Quaternion(N.Quaternion.Identity);
 
