@@ -1,5 +1,5 @@
-// The example plays the engine's part: it builds the prefabs (art is blank) and levels, runs frames
-// from the lines typed, and prints what the GUI drew and the screen would show.
+// Plays the engine's part: builds the prefabs (blank art) and levels, runs frames from the lines
+// typed, and prints what the GUI drew and the screen would show.
 using System;
 using System.Linq;
 using TNet;
@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 public static class Example {
 	public const string GameLevel = "game";
 
-	// The own character's velocity: the host stands in for the character motor.
+	// The own character's velocity; the host stands in for its motor.
 	public static Vector3 velocity;
 
 	static GameObject Child(GameObject parent, string name, float y) {
@@ -75,7 +75,7 @@ public static class Example {
 				spawn.transform.position = Quaternion.Euler(0, i * 60, 0) * new Vector3(0, 0, 6);
 				spawn.AddComponent<TNObject>().uid = i + 1;
 			}
-			TNManager.Create(player, new Vector3(), Quaternion.identity, new Vector3(), new Vector3(), true);
+			TNManager.Create(player, new Vector3(2 * TNManager.playerID, 0, 0), Quaternion.identity, new Vector3(), new Vector3(), true);
 		};
 		Application.levels["victory"] = () => new GameObject("Game Over").AddComponent<GameOverMenu>().level = GameLevel;
 
@@ -87,7 +87,7 @@ public static class Example {
 
 	public static PlayerLogic Own() => Object.FindObjectsOfType<PlayerLogic>().FirstOrDefault(p => p.tno.isMine);
 
-	// A frame; the motor moves the own character by its velocity.
+	// A frame; the own character moves by its velocity.
 	public static void Step() {
 		if (Own() is PlayerLogic me) {
 			me.GetComponent<CharacterController>().velocity = velocity;
@@ -98,10 +98,8 @@ public static class Example {
 
 	static void Print() {
 		GUI.drawn.ForEach(Console.WriteLine);
-		if (Own() is PlayerLogic me) {
-			Transform camera = me.transform.Find("Main Camera");
-			Console.WriteLine("camera at " + camera.position + " looking " + camera.forward);
-		}
+		if (Own() is PlayerLogic me)
+			Console.WriteLine("looking " + me.transform.Find("Main Camera").forward);
 		foreach (GameObject g in Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)) {
 			Renderer shown = g.GetComponent<Renderer>();
 			Animator animator = g.GetComponent<Animator>();
@@ -113,7 +111,7 @@ public static class Example {
 		Console.WriteLine("--");
 	}
 
-	// Each line (commands in the README) runs a frame, or N for wait N, and prints what came of it.
+	// Each line runs a frame, or N for wait N, and prints what came of it.
 	public static void Main() {
 		Build();
 		for (string line = ""; line != null; line = Console.ReadLine()) {

@@ -17,8 +17,16 @@ public class CharControlVel : TNet.TNBehaviour {
 			Vector3 vel = character.velocity;
 			// Manhattan horizontal speed, e.g. velocity (3, 0, -4) gives 7 rather than 5; vertical
 			// motion is ignored.
-			speed = Mathf.Abs(vel.x) + Mathf.Abs(vel.z);
+			float newSpeed = Mathf.Abs(vel.x) + Mathf.Abs(vel.z);
+			// Sent on change, so remote copies animate at the owner's speed.
+			if(newSpeed != speed)
+				tno.Send("SetSpeed", TNet.Target.All, newSpeed);
 		}
+	}
+
+	[TNet.RFC]
+	void SetSpeed(float newSpeed) {
+		speed = newSpeed;
 	}
 
 

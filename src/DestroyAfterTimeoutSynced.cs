@@ -15,8 +15,7 @@ public class DestroyAfterTimeoutSynced : TNBehaviour
 	void Update()
 	{
 		
-		// The timer is never refilled, so once it runs out the destroy request repeats every frame
-		// until the object goes.
+		// Once the timer runs out, the destroy is requested and the pop made once, as this stops.
 		if (timeLeft > 0f) {
 			timeLeft -= Time.deltaTime;
 		}
@@ -24,6 +23,7 @@ public class DestroyAfterTimeoutSynced : TNBehaviour
 		if (timeLeft <= 0f) {
 			TNManager.Destroy(gameObject);
 			Instantiate(popParticle, transform.position, transform.rotation);
+			enabled = false;
 		}
 		
 		

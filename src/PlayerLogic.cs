@@ -16,10 +16,14 @@ public class PlayerLogic : TNBehaviour {
 	private float blindTimeRemaining;
 
 	void Start() {
-		//Move to a random spawn point if there's one available.
+		//Players already here are targets too.
+		foreach(Player p in TNManager.players)
+			hitList[p.id] = false;
+
+		//Move my own player to a random spawn point if there's one available.
 		GameObject[] spawnobjs = GameObject.FindGameObjectsWithTag("SpawnPoint");
 		
-		if(spawnobjs.Length > 0) {
+		if(spawnobjs.Length > 0 && tno.isMine) {
 			int randSpawn= Random.Range(0, spawnobjs.Length);
 			GameObject theSpawn = spawnobjs[randSpawn];
 			transform.position = theSpawn.transform.position;

@@ -39,6 +39,7 @@ public class Shooter : TNBehaviour {
             // Created over the network so every client sees the same ball.
             TNManager.Create(bullet, ptos, transform.rotation, vtos, transform.parent.forward, true);
             tno.Send("TriggerThrow", Target.AllSaved);
+            throwTrigger.SetTrigger("Throw");
 
 			// Cooldown starts only after a throw, so holding the button cannot fire again until it
 			// runs out.

@@ -2,8 +2,7 @@ using UnityEngine;
 using TNet;
 
 /// <summary>
-/// Joins the server that MainMenu names: the IP comes first, then the port; the game level name
-/// comes from the inspector.
+/// Joins the server that MainMenu names, IP first, then port; the game level is set in the inspector.
 /// </summary>
 public class Starter : MonoBehaviour {
 

@@ -1,5 +1,5 @@
-// Replacement for the TNet library, not TNet itself: what the game's scripts call, over TCP here. A
-// message: kept (0 no, 1 yes, 2 dropping what the object had kept), object id, kind (C, D, R), rest.
+// Replacement for the TNet library: what the scripts call, over TCP. A message: kept (0 no, 1 yes, 2
+// dropping what the object had kept), object id, kind (C, D, R), rest.
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +11,8 @@ using UnityEngine;
 
 namespace TNet;
 
-public enum Target { AllSaved }
+// The value is the kept flag.
+public enum Target { All, AllSaved }
 
 [System.AttributeUsage(System.AttributeTargets.Method)]
 public class RFC : System.Attribute { }
@@ -30,20 +31,22 @@ public class TNObject : MonoBehaviour {
 
 	public bool isMine => ownerID == TNManager.playerID;
 
-	// Runs here and on every other client's copy; ints and strings as arguments.
+	// Runs here and on every other client's copy; the arguments travel as text.
 	public void Send(string rfcName, Target target, params object[] objs) {
 		gameObject.Call(rfcName, objs);
-		TNManager.Send(new object[] { 1, uid, "R", rfcName }.Concat(objs.Select(o => (o is int ? "i" : "s") + o)).ToArray());
+		TNManager.Send(new object[] { (int)target, uid, "R", rfcName }.Concat(objs).ToArray());
 	}
 }
 
-// A scene object kept across level loads; what arrives is handled in its Update.
+// Kept across level loads; handles what arrived in its Update.
 public class TNManager : MonoBehaviour {
 	// The prefabs it can create, as in the inspector.
 	public GameObject[] objects;
 
 	public static int playerID;
 	public static Player player;
+	// The other players here.
+	public static List<Player> players = new();
 	static StreamWriter writer;
 	static readonly ConcurrentQueue<string> inbox = new();
 	static int lastID;
@@ -102,10 +105,15 @@ public class TNManager : MonoBehaviour {
 				Broadcast("OnNetworkConnect", false, f[1]);
 			else if (f[0] == "id") {
 				player = new Player { id = playerID = int.Parse(f[1]) };
+				players = f.Skip(2).Select(p => new Player { id = int.Parse(p) }).ToList();
 				Broadcast("OnNetworkConnect", true, "");
 			}
-			else if (f.Length == 2)
-				Broadcast(f[0], new Player { id = int.Parse(f[1]) });
+			else if (f.Length == 2) {
+				Player p = new() { id = int.Parse(f[1]) };
+				if (f[0] == "OnNetworkPlayerJoin") players.Add(p);
+				else players.RemoveAll(o => o.id == p.id);
+				Broadcast(f[0], p);
+			}
 			else if (f[2] == "C") {
 				float[] v = f.Skip(5).Select(float.Parse).ToArray();
 				Spawn(objects[int.Parse(f[4])], int.Parse(f[1]), int.Parse(f[3]), new Vector3(v[0], v[1], v[2]),
@@ -115,7 +123,7 @@ public class TNManager : MonoBehaviour {
 				if (f[2] == "D")
 					Object.Destroy(tno.gameObject);
 				else
-					tno.gameObject.Call(f[3], f.Skip(4).Select(a => a[0] == 'i' ? (object)int.Parse(a.Substring(1)) : a.Substring(1)).ToArray());
+					tno.gameObject.Call(f[3], f.Skip(4).ToArray());
 			}
 		}
 	}
@@ -124,7 +132,7 @@ public class TNManager : MonoBehaviour {
 // Relays each line to the other clients, and replays the kept ones to clients that connect later.
 public class GameServer {
 	public bool isActive;
-	readonly List<StreamWriter> clients = new();
+	readonly Dictionary<StreamWriter, int> clients = new();
 	readonly List<string> saved = new();
 	int lastPlayer;
 
@@ -142,10 +150,10 @@ public class GameServer {
 		int id;
 		lock (clients) {
 			id = ++lastPlayer;
-			writer.WriteLine("id\t" + id);
+			writer.WriteLine("id\t" + id + string.Concat(clients.Values.Select(p => "\t" + p)));
 			saved.ForEach(writer.WriteLine);
 			Relay(writer, "OnNetworkPlayerJoin\t" + id);
-			clients.Add(writer);
+			clients[writer] = id;
 		}
 		TNManager.Background(() => {
 			StreamReader reader = new(client.GetStream());
@@ -171,7 +179,7 @@ public class GameServer {
 	}
 
 	void Relay(StreamWriter from, string line) {
-		foreach (StreamWriter c in clients.Where(c => c != from))
+		foreach (StreamWriter c in clients.Keys.Where(c => c != from))
 			try { c.WriteLine(line); }
 			catch (IOException) { }
 	}

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine, not the engine itself: the members the game's scripts call, and
-// what a host program needs to play the engine's part (levels, frames, input, GUI, plain physics).
+// Stand-in for the Unity engine: the members the scripts call, and what a host needs to play the
+// engine's part (levels, frames, input, GUI, plain physics).
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -14,8 +14,7 @@ public class Object {
 	public static implicit operator bool(Object o) => o != null && !o.destroyed;
 
 	public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-		GameObject source = original as GameObject ?? ((Component)original).gameObject;
-		GameObject copy = source.Clone(null);
+		GameObject copy = (original as GameObject ?? ((Component)original).gameObject).Clone(null);
 		copy.transform.position = position;
 		copy.transform.rotation = rotation;
 		return copy;
@@ -68,12 +67,12 @@ public class GameObject : Object {
 
 	public void SendMessage(string methodName, object value) => Call(methodName, value);
 
-	// Runs the named method, of any visibility, on each component that has it.
+	// Runs the named method, of any visibility, on each component that has it; text is parsed.
 	internal void Call(string method, params object[] args) => components.ToList().ForEach(c => Invoke(c, method, args));
 
 	internal static void Invoke(Component c, string method, params object[] args) {
 		MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-		try { m?.Invoke(c, m.GetParameters().Length == 0 ? null : args); }
+		try { m?.Invoke(c, m.GetParameters().Select((p, i) => System.Convert.ChangeType(args[i], p.ParameterType)).ToArray()); }
 		catch (TargetInvocationException e) { throw e.InnerException; }
 	}
 
@@ -94,11 +93,11 @@ public class GameObject : Object {
 }
 
 public class Component : Object {
+	public bool enabled = true;
 	public GameObject gameObject { get; internal set; }
 	public Transform transform => gameObject.transform;
 	public AudioSource audio => GetComponent<AudioSource>();
 	public Rigidbody rigidbody => GetComponent<Rigidbody>();
-	public Renderer renderer => gameObject.renderer;
 
 	public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
 	public T GetComponentInChildren<T>() where T : Component => gameObject.GetComponentInChildren<T>();
@@ -212,7 +211,7 @@ public struct Rect { public Rect(float x, float y, float width, float height) { 
 public class AddComponentMenu : System.Attribute { public AddComponentMenu(string menuName) { } }
 
 // Components that only keep what was set, so the host can show it.
-public class Renderer : Component { public bool enabled = true; }
+public class Renderer : Component { }
 public class SkinnedMeshRenderer : Renderer { }
 public class ParticleSystem : Component { }
 
@@ -231,7 +230,7 @@ public class Animator : Component {
 	public override string ToString() => string.Join(" ", floats.Select(f => $"{f.Key}={f.Value:F1}").Concat(triggers.Distinct()));
 }
 
-// The only collider here: a sphere of this radius about the object's position.
+// The only collider: a sphere of this radius about the object.
 public class CharacterController : Component {
 	public float radius = 0.5f;
 	public Vector3 velocity;
@@ -315,8 +314,8 @@ public static class Application {
 	// Takes effect at the frame's end, or before the first frame.
 	public static void LoadLevel(string name) => pending = name;
 
-	// Start before the first Update, Update, physics, OnGUI; an exception is logged. At the end
-	// destroyed objects leave, and a level asked for is built in a scene cleared but for kept objects.
+	// Start once, Update, physics, OnGUI, exceptions logged; then destroyed objects leave, and a level
+	// asked for is built in a scene cleared but for kept objects.
 	public static void RunFrame() {
 		Load();
 		MonoBehaviour[] behaviours = Object.FindObjectsOfType<MonoBehaviour>();
@@ -326,7 +325,7 @@ public static class Application {
 					b.started = true;
 					GameObject.Invoke(b, "Start");
 				}
-				GameObject.Invoke(b, "Update");
+				if (b.enabled) GameObject.Invoke(b, "Update");
 			});
 		foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) {
 			body.velocity.y -= 9.81f * Time.deltaTime;

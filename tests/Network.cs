@@ -1,10 +1,6 @@
-using System;
 using System.Diagnostics;
-using System.IO;
-using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using TNet;
 using Xunit;
 
@@ -63,9 +59,9 @@ public class Network {
 		return game;
 	}
 
-	// x and z of what the view shows.
-	static float[] At(string view, string what) =>
-		Regex.Match(view, what + @" at \((.*?), .*?, (.*?)\)").Groups.Values.Skip(1).Select(g => float.Parse(g.Value)).ToArray();
+	// x and z of player 1's camera.
+	static float[] At(string view) =>
+		Regex.Match(view, @"Camera #1 at \((.*?), .*?, (.*?)\)").Groups.Values.Skip(1).Select(g => float.Parse(g.Value)).ToArray();
 
 	[Fact]
 	public void JoinLoadsTheGameLevelWithTheOwnPlayerAndANoServerPortStaysOnTheMenu() {
@@ -80,8 +76,8 @@ public class Network {
 		using Game a = Join(port), b = Join(port);
 		b.Until(@"(Robot|Blob)\(Clone\) #1");
 		Assert.DoesNotMatch(@"(Robot|Blob)\(Clone\) #1", a.Until(@"Player\(Clone\) #2"));
-		a.Do("vel 0 5 0");
-		b.Until("Model #1 at .* Jump");
+		a.Do("vel 3 5 -4");
+		b.Until("Model #1 at .* Speed=7.0 Jump");
 	}
 
 	[Fact]
@@ -103,6 +99,7 @@ public class Network {
 		a.Until("0 targets left.");
 		Game b = Join(port);
 		a.Until("1 targets left.");
+		b.Until("1 targets left.");
 		b.Dispose();
 		a.Until("0 targets left.");
 	}
@@ -111,10 +108,9 @@ public class Network {
 	public void HittingEveryTargetSendsEveryInstanceToVictoryWhoseReplayStartsAgain() {
 		int port = Serve();
 		using Game a = Join(port), b = Join(port);
-		a.Until(@"Player\(Clone\) #2");
-		string view = a.Do("");
-		float[] me = At(view, "camera"), target = At(view, @"Player\(Clone\) #2");
-		a.Do($"vel {(target[0] - me[0] - 0.3f) / 0.05f} 0 {(target[1] - 3 - me[1]) / 0.05f}", "vel 0 0 0", "press Fire1");
+		// Others' players stand where they were made: player 2 at x 4.
+		float[] me = At(a.Until(@"Player\(Clone\) #2"));
+		a.Do($"vel {(3.7f - me[0]) / 0.05f} 0 {(-3 - me[1]) / 0.05f}", "vel 0 0 0", "press Fire1");
 		a.Until(@"\[Replay\]");
 		b.Until(@"\[Replay\]");
 		a.Do("click Replay");

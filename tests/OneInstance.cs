@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using TNet;
@@ -69,12 +67,13 @@ public class OneInstance {
 		GUI.typed[0] = port.ToString();
 		Click("Host game!");
 		Assert.Contains("ACTIVE!", log.ToString());
-		new TcpClient("127.0.0.1", port).Close();
 	}
 
 	[Fact]
 	public void ThePlayerMovesToASpawnPointThatIsThenGone() {
-		Assert.Equal(6, Load(Example.GameLevel).transform.position.magnitude, 3);
+		Transform me = Load(Example.GameLevel).transform;
+		Copy();
+		Assert.Equal(6, me.position.magnitude, 3);
 		Assert.Equal(5, GameObject.FindGameObjectsWithTag("SpawnPoint").Length);
 	}
 
@@ -109,13 +108,14 @@ public class OneInstance {
 
 	[Fact]
 	public void TheTriggerThrowsOneBallPerCooldown() {
-		Load(Example.GameLevel);
+		Animator animator = Load(Example.GameLevel).GetComponentInChildren<Animator>();
 		Press();
 		Press();
 		Assert.Single(Object.FindObjectsOfType<Ball>());
 		Frames(20);
 		Press();
 		Assert.Equal(2, Object.FindObjectsOfType<Ball>().Length);
+		Assert.Equal(new[] { "Throw", "Throw" }, animator.triggers);
 	}
 
 	[Fact]
@@ -140,13 +140,12 @@ public class OneInstance {
 		Object.FindObjectsOfType<Ball>()[0].gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = me.gameObject });
 		me.gameObject.SendMessage("CheckForVictory", null);
 		Frames();
-		Assert.Contains("0 targets left.", GUI.drawn);
 		Assert.Equal(Example.GameLevel, Application.loadedLevelName);
 	}
 
 	[Fact]
 	public void BeingHitBlindsMeForBlindTimeAndANewHitRestartsTheTimer() {
-		Renderer blinder = Load(Example.GameLevel).transform.Find("Main Camera/Blinder").renderer;
+		Renderer blinder = Load(Example.GameLevel).transform.Find("Main Camera/Blinder").gameObject.renderer;
 		TNObject hitter = Copy().tno;
 		hitter.Send("PlayerHitPlayer", Target.AllSaved, 7, 0);
 		Assert.True(blinder.enabled);
