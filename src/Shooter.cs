@@ -32,7 +32,7 @@ public class Shooter : TNBehaviour {
             // Spawns one unit ahead and a third of a unit to the right, so the ball starts clear
             // of the player.
             Vector3 ptos = transform.position + transform.forward + (transform.right/3);
-            Vector3 vtos = transform.forward * (float)shootSpeed;
+            Vector3 vtos = transform.forward * shootSpeed;
             // upAdd lifts the throw on world Y, so a level aim still arcs upward.
             vtos = new Vector3(vtos.x, vtos.y + upAdd, vtos.z);
 			
