@@ -31,13 +31,13 @@ public class Shooter : TNBehaviour {
 		if (Input.GetButtonDown(triggerButton) && cooldownLeft <= 0f) {
             // Spawns one unit ahead and a third of a unit to the right, so the ball starts clear
             // of the player.
-            Vector3 ptos = transform.position + transform.forward + (transform.right/3);
-            Vector3 vtos = transform.forward * shootSpeed;
+            Vector3 ballPos = transform.position + transform.forward + (transform.right/3);
+            Vector3 ballVel = transform.forward * shootSpeed;
             // upAdd lifts the throw on world Y, so a level aim still arcs upward.
-            vtos = new Vector3(vtos.x, vtos.y + upAdd, vtos.z);
+            ballVel = new Vector3(ballVel.x, ballVel.y + upAdd, ballVel.z);
 			
             // Created over the network so every client sees the same ball.
-            TNManager.Create(bullet, ptos, transform.rotation, vtos, transform.parent.forward, true);
+            TNManager.Create(bullet, ballPos, transform.rotation, ballVel, transform.parent.forward, true);
             tno.Send("TriggerThrow", Target.AllSaved);
             throwTrigger.SetTrigger("Throw");
 
