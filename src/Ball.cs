@@ -32,12 +32,12 @@ public class Ball : TNet.TNBehaviour {
 
 		//Only if we created this ball...
 		if (createdByLocalPlayer && other.gameObject.tag == "Player") {	
-			PlayerLogic other_logic = other.gameObject.GetComponent<PlayerLogic>();
-			if(other_logic != null) {
+			PlayerLogic otherLogic = other.gameObject.GetComponent<PlayerLogic>();
+			if(otherLogic != null) {
 				//Find other ball's player and see if it's a different team than the player that we own.
-				int otherPlayerID = other_logic.GetOwnerID();
+				int otherPlayerID = otherLogic.GetOwnerID();
 				// A ball hitting its own thrower's player is ignored.
-				if(other_logic.GetOwnerID() != tno.ownerID) {
+				if(otherLogic.GetOwnerID() != tno.ownerID) {
 					PlayerLogic.GetPlayerFromID(tno.ownerID).HitPlayer(tno.ownerID, otherPlayerID);
 				}
 			}
