@@ -139,7 +139,7 @@ public class PlayerLogic : TNBehaviour {
 	private void HitByLocalPlayer() {
 		audio.Play();
 
-		//get rid of surface tape when destroyed, becauze we are left with a file of blank space when so.
+		//Hide the hit model; the ghost particle shows in its place.
 		GetComponentInChildren<SkinnedMeshRenderer>().enabled = false;
 
 
