@@ -161,10 +161,10 @@ public class PlayerLogic : TNBehaviour {
 
 	public static PlayerLogic GetPlayerFromID(int ID) {
 		// Scans every PlayerLogic in the scene on each call; returns null when no owner matches.
-		PlayerLogic[] pss = GameObject.FindObjectsOfType<PlayerLogic>();
-		foreach(PlayerLogic ps in pss) {
-			if(ps.GetOwnerID() == ID) {
-				return ps;
+		PlayerLogic[] players = GameObject.FindObjectsOfType<PlayerLogic>();
+		foreach(PlayerLogic player in players) {
+			if(player.GetOwnerID() == ID) {
+				return player;
 			}
 
 		}
